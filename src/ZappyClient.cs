@@ -101,7 +101,7 @@ public class ZappyClient
             UnlockMaps();
             // Every three seconds it asks for level, inventory and position of each known player.
             // The replies are handled by getInfo.
-            if (LastUpdate + new TimeSpan(0, 0, 3) < DateTime.Now)
+            if (_TCPClient.Connected && LastUpdate + new TimeSpan(0, 0, 3) < DateTime.Now)
             {
                 foreach (Bot b in PlayersList)
                 {
@@ -178,23 +178,22 @@ public class ZappyClient
     {
         byte[] _Received;
         string tmp = string.Empty;
+        int len;
 
-        // A fresh buffer is decoded whole, trailing zero bytes included. That is why getInfo skips
-        // any segment whose length equals the buffer size.
+        // Only the bytes of each read are decoded.
         _Received = new byte[_TCPClient.ReceiveBufferSize];
         try
         {
-            // The loop stops on a read of one byte or less, or when non-blocking Receive throws
-            // because no data is waiting. In the throw case the last buffer is appended again.
-            while (_TCPClient.Receive(_Received) > 1)
+            // The loop stops when non-blocking Receive throws because no data is waiting. A read of
+            // 0 bytes means the server closed the connection, which ends Updater.
+            while ((len = _TCPClient.Receive(_Received)) > 0)
             {
-                tmp += Encoding.UTF8.GetString(_Received);
+                tmp += Encoding.UTF8.GetString(_Received, 0, len);
             }
-            _Received = new byte[_TCPClient.ReceiveBufferSize];
+            _TCPClient.Close();
         }
         catch (Exception)
         {
-            tmp += Encoding.UTF8.GetString(_Received);
         }
         return (tmp);
     }
@@ -220,9 +219,9 @@ public class ZappyClient
                 {
                     PlayerSearch = null;
                     EggSearch = null;
-                    // Skips a segment that spans the whole buffer, which is the all-zero padding
-                    // left by an empty read.
-                    if (toComp.Length != _TCPClient.ReceiveBufferSize)
+                    // Skips an empty segment, which is what an empty read or a final newline
+                    // leaves.
+                    if (toComp.Length != 0)
                     {
                         Debug.Log(toComp);
                         // The per-line catch logs a bad message so the rest of the batch is still
@@ -304,9 +303,9 @@ public class ZappyClient
                                     {
                                         string[] list;
                                         list = toComp.Split(' ');
-                                        // Tokens from index 3 on are the ids of the players taking
+                                        // Tokens from index 4 on are the ids of the players taking
                                         // part in the incantation.
-                                        for (int i = 3; i < list.Count(); i++)
+                                        for (int i = 4; i < list.Count(); i++)
                                         {
                                             id = Convert.ToInt32(list[i]);
                                             PlayerSearch = PlayersList;
@@ -337,19 +336,6 @@ public class ZappyClient
                                         break;
                                     }
 
-                                // Kills any player whose id matches the id field of this "edi"
-                                // line.
-                                case "edi":
-                                    {
-                                        id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
-                                        {
-                                            if (b.id == id)
-                                                b.Died();
-                                        }
-                                    }
-                                    break;
                                 case "enw":
                                     {
                                         // The egg takes the team of the player whose id is in the
@@ -368,6 +354,7 @@ public class ZappyClient
                                         }
                                         break;
                                     }
+                                case "edi":
                                 case "eht":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
