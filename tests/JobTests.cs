@@ -129,10 +129,10 @@ public class JobTests : IDisposable
         Accept("msz 1 1");
         Frames(5);
         Assert.True(LogoEvents._ZappyClient.IsConnecting());
-        Assert.False(Obj("InputCanvas").activeSelf);
+        Assert.False(Obj("InputCanvas").activeInHierarchy);
         Assert.NotEqual(0f, logo.transform.rotation.eulerAngles.z);
         Assert.True(Until(() => !Obj("Ui").GetComponent<Canvas>().enabled));
-        Assert.False(Obj("InputCanvas").activeSelf);
+        Assert.False(Obj("InputCanvas").activeInHierarchy);
     }
 
     [Fact]
@@ -143,7 +143,7 @@ public class JobTests : IDisposable
         Click(port);
         Frames(10);
         Assert.False(LogoEvents._ZappyClient.IsConnecting());
-        Assert.True(Obj("InputCanvas").activeSelf);
+        Assert.True(Obj("InputCanvas").activeInHierarchy);
 
         _listener = new TcpListener(IPAddress.Loopback, port);
         _listener.Start();
@@ -160,7 +160,7 @@ public class JobTests : IDisposable
         Program.Command("send Logo ClickBtn");
         Frames(5);
         Assert.False(LogoEvents._ZappyClient.IsConnecting());
-        Assert.True(Obj("InputCanvas").activeSelf);
+        Assert.True(Obj("InputCanvas").activeInHierarchy);
         Assert.Equal(0f, Obj("Logo").transform.rotation.eulerAngles.z);
     }
 
@@ -171,15 +171,15 @@ public class JobTests : IDisposable
         float[,] heights = Obj("GrassObject(Clone)").GetComponent<Terrain>().terrainData.GetHeights(0, 0, 8, 8);
         Assert.Equal(new[] { 0f, 0.5f, 2f }, new[] { heights[0, 3], heights[1, 3], heights[3, 3] });
         Assert.Equal(6, Engine.Objects.Count(o => o.name == "Line maps"));
-        Assert.True(Obj("NOURRITURE_0_0").activeSelf);
-        Assert.True(Obj("THYSTAME_0_0").activeSelf);
-        Assert.False(Obj("LINEMATE_0_0").activeSelf);
-        Assert.True(Obj("LINEMATE_1_1").activeSelf);
+        Assert.True(Obj("NOURRITURE_0_0").activeInHierarchy);
+        Assert.True(Obj("THYSTAME_0_0").activeInHierarchy);
+        Assert.False(Obj("LINEMATE_0_0").activeInHierarchy);
+        Assert.True(Obj("LINEMATE_1_1").activeInHierarchy);
         Assert.Equal("2", Label("THYSTAME_0_0"));
         Assert.Equal("3", Label("LINEMATE_1_1"));
 
         Send("bct 0 0 1 0 0 0 0 0 0");
-        Assert.True(Until(() => !Obj("THYSTAME_0_0").activeSelf));
+        Assert.True(Until(() => !Obj("THYSTAME_0_0").activeInHierarchy));
         Assert.Equal("0", Label("THYSTAME_0_0"));
     }
 

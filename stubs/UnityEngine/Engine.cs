@@ -99,8 +99,6 @@ namespace UnityEngine
             _active = value;
         }
 
-        public bool activeSelf { get { return _active; } }
-
         public bool activeInHierarchy
         {
             get { return _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
