@@ -159,7 +159,7 @@ public static class Program
         Console.WriteLine(indent + go.name + (go.activeInHierarchy ? " active" : " inactive") + " at " + t.position
             + " rotation " + t.rotation.eulerAngles + " scale " + t.localScale + " "
             + string.Join(" ", go.GetComponents<Component>().Where(c => !(c is Transform))));
-        foreach (GameObject child in Engine.Objects.Where(o => o.transform.parent == t).ToList())
-            Show(child, indent + "  ");
+        foreach (Transform child in t)
+            Show(child.gameObject, indent + "  ");
     }
 }

@@ -91,7 +91,7 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return State(_positions[0], _positions[1], _start, _width);
+            return State(_positions[0], _positions[1], _start, _end, _width);
         }
     }
 

@@ -3,6 +3,7 @@
 // calls. The class Engine is the host's side: example/ and the tests build a scene and run frames
 // through it.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -158,7 +159,8 @@ namespace UnityEngine
         internal bool started;
     }
 
-    public class Transform : Component
+    /// <summary>Enumerates its children.</summary>
+    public class Transform : Component, IEnumerable
     {
         private Transform _parent;
         internal List<Transform> children = new List<Transform>();
@@ -193,6 +195,11 @@ namespace UnityEngine
         public Transform Find(string name)
         {
             return children.FirstOrDefault(c => c.name == name);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.GetEnumerator();
         }
     }
 
