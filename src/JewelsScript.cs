@@ -9,8 +9,7 @@ public class JewelsScript : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        // Uses fixedDeltaTime inside Update, so the spin is 180 degrees per fixed step count, not
-        // per second of frame time.
-        transform.Rotate(0, 180 * Time.fixedDeltaTime, 0);
+        // Spins 180 degrees per second of frame time.
+        transform.Rotate(0, 180 * Time.deltaTime, 0);
     }
 }

@@ -45,8 +45,8 @@ public class Maps
         if (!Int32.TryParse(split[2], out y))
             throw new Exception("Can't Init : Bad format y");
 
-        // A side above 50 leaves _Case null, and the draw methods then quit the application. With
-        // such a size the fill loop below still runs over x and y and faults on the null array.
+        // A side above 50 leaves _Case null and unfilled, and the draw methods then quit the
+        // application.
         if (x > 50 || y > 50)
         {
             _Case = null;
@@ -55,7 +55,7 @@ public class Maps
         {
             _Case = new Case[x, y];
         }
-        for (int i = 0; i < x; i++)
+        for (int i = 0; _Case != null && i < x; i++)
         {
             for (int j = 0; j < y; j++)
             {

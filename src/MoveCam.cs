@@ -26,6 +26,7 @@ public class MoveCam : MonoBehaviour
 
         // Follows only if a bot with this id exists and its model can still be found by its
         // "Players_" name.
+        LogoEvents._ZappyClient.LockMaps();
         foreach (Bot b in pl)
         {
             if (b.id == id)
@@ -40,20 +41,21 @@ public class MoveCam : MonoBehaviour
                 }
             }
         }
+        LogoEvents._ZappyClient.UnlockMaps();
 
         if (follow == false)
         {
             // Horizontal axis moves along world x and Vertical along z; the names are swapped
             // relative to that.
-            var moveVert = Input.GetAxis("Horizontal") * 50 * Time.fixedDeltaTime + Cam.transform.position.x;
+            var moveVert = Input.GetAxis("Horizontal") * 50 * Time.deltaTime + Cam.transform.position.x;
             var zoom = -Input.GetAxis("Zoom");
             var unzoom = Input.GetAxis("UnZoom");
             var scroll = Input.GetAxis("Mouse ScrollWheel");
 
             var currentY = Cam.transform.position.y;
-            currentY += Time.fixedDeltaTime * 50 * (zoom + unzoom + scroll);
+            currentY += Time.deltaTime * 50 * (zoom + unzoom + scroll);
 
-            var moveHor = Input.GetAxis("Vertical") * 50 * Time.fixedDeltaTime + Cam.transform.position.z;
+            var moveHor = Input.GetAxis("Vertical") * 50 * Time.deltaTime + Cam.transform.position.z;
 
             // Height is clamped to 5 through 20.
             currentY = (currentY > 20) ? 20 : currentY;

@@ -90,7 +90,9 @@ public class PlayersScript : MonoBehaviour
             int id;
             if (!int.TryParse(tok[1], out id))
                 return;
+            LogoEvents._ZappyClient.LockMaps();
             players = LogoEvents._ZappyClient.PlayersList.Where(x => x.id == id).ToList();
+            LogoEvents._ZappyClient.UnlockMaps();
         }
         else
         {
@@ -176,11 +178,11 @@ public class PlayersScript : MonoBehaviour
                         GetComponent<Animator>().Play("Wait");
                     }
                 }
-                // Moves at 4 units per fixed step and turns 720 degrees per fixed step toward the
-                // server orientation.
-                b.Entity.transform.position = Vector3.MoveTowards(b.Entity.transform.position, new Vector3((b.x * 2) + 1, 1, (maxy - ((b.y * 2) + 1))), Time.fixedDeltaTime * vitesse);
+                // Moves at 4 units per second and turns 720 degrees per second the short way toward
+                // the server orientation.
+                b.Entity.transform.position = Vector3.MoveTowards(b.Entity.transform.position, new Vector3((b.x * 2) + 1, 1, (maxy - ((b.y * 2) + 1))), Time.deltaTime * vitesse);
                 Quaternion currentRot = b.Entity.transform.rotation;
-                currentRot.eulerAngles = Vector3.RotateTowards(currentRot.eulerAngles, new Vector3(0, b.CurrentOrientation, 0), Time.fixedDeltaTime * vitesse * 180, Time.fixedDeltaTime * vitesse * 180);
+                currentRot = Quaternion.RotateTowards(currentRot, Quaternion.Euler(new Vector3(0, b.CurrentOrientation, 0)), Time.deltaTime * vitesse * 180);
                 b.Entity.transform.rotation = currentRot;
             }
         }

@@ -19,6 +19,7 @@ public class ZappyClient
     private int _ServerPort;
     private Thread _Thread;
     private Thread _Updater;
+    private String _Partial = string.Empty;
 
     public List<Bot> PlayersList { get; private set; }
 
@@ -103,12 +104,14 @@ public class ZappyClient
             // The replies are handled by getInfo.
             if (_TCPClient.Connected && LastUpdate + new TimeSpan(0, 0, 3) < DateTime.Now)
             {
+                LockMaps();
                 foreach (Bot b in PlayersList)
                 {
                     _TCPClient.Send(Encoding.UTF8.GetBytes("plv " + b.id + "\n"));
                     _TCPClient.Send(Encoding.UTF8.GetBytes("pin " + b.id + "\n"));
                     _TCPClient.Send(Encoding.UTF8.GetBytes("ppo " + b.id + "\n"));
                 }
+                UnlockMaps();
                 LastUpdate = DateTime.Now;
             }
         }
@@ -128,8 +131,8 @@ public class ZappyClient
 
         LockMaps();
 
-        maps.DrawMaps(ctx);
-        maps.DrawCases(ctx);
+        if (maps.DrawMaps(ctx))
+            maps.DrawCases(ctx);
         foreach (Bot b in PlayersList)
         {
             if (b.Entity == null)
@@ -200,8 +203,8 @@ public class ZappyClient
 
     public void KillGame()
     {
-        // Aborts the connect thread, which is null if TryConnect was never called.
-        _Thread.Abort();
+        // Closing the socket fails a pending connect and ends Updater's loop.
+        _TCPClient.Close();
     }
 
     private void     getInfo()
@@ -214,7 +217,11 @@ public class ZappyClient
         {
             if (_TCPClient.Connected)
             {
-                string[] AllMsg = readCmd().Split('\n');
+                string[] AllMsg = (_Partial + readCmd()).Split('\n');
+                // The last segment is a line that its newline has not ended yet: it waits for the
+                // next read.
+                _Partial = AllMsg[AllMsg.Length - 1];
+                AllMsg[AllMsg.Length - 1] = string.Empty;
                 foreach (string toComp in AllMsg)
                 {
                     PlayerSearch = null;
@@ -388,6 +395,7 @@ public class ZappyClient
         // race.
         if (_IsTryingToConnect || _IsConnected)
             return;
+        _IsTryingToConnect = true;
         _Thread = new Thread(Connect);
         _ServerIP = ip;
         _ServerPort = port;

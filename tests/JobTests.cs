@@ -178,16 +178,21 @@ public class JobTests : IDisposable
         Assert.Equal("2", Label("THYSTAME_0_0"));
         Assert.Equal("3", Label("LINEMATE_1_1"));
 
-        Send("bct 0 0 1 0 0 0 0 0 0");
+        _server.Send(Encoding.ASCII.GetBytes("bct 0 0 1 0 0"));
+        Frames(2);
+        Send(" 0 0 0 0");
         Assert.True(Until(() => !Obj("THYSTAME_0_0").activeInHierarchy));
         Assert.Equal("0", Label("THYSTAME_0_0"));
     }
 
     [Fact]
-    public void J2SideAbove50Quits()
+    public void J2QuitsOnlyForASideAbove50()
     {
-        Connect("msz 51 2");
-        Assert.True(Engine.Quitting);
+        Connect("");
+        Frames(30);
+        Assert.False(Engine.Quitting);
+        Send("msz 51 2");
+        Assert.True(Until(() => Engine.Quitting));
     }
 
     [Fact]
@@ -274,13 +279,17 @@ public class JobTests : IDisposable
         Program.Command("axis Horizontal -1");
         Program.Command("axis Zoom 0");
         Program.Command("axis UnZoom 1");
+        float start = Time.time;
         Frames(2);
-        Assert.Equal(new Vector3(17, 7, -1), cam.position);
+        float moved = 50 * (Time.time - start);
+        Assert.InRange(cam.position.x, 19 - moved - 0.01f, 19 - moved + 0.01f);
+        Assert.InRange(cam.position.y, 5 + moved - 0.01f, 5 + moved + 0.01f);
         Frames(20);
         Assert.Equal(20f, cam.position.y);
         Program.Command("press escape");
         Frames(1);
         Assert.True(Engine.Quitting);
+        Assert.True(Until(() => !LogoEvents._ZappyClient.IsConnected()));
     }
 
     [Fact]
@@ -317,10 +326,12 @@ public class JobTests : IDisposable
         Transform jewel = Obj("LINEMATE_0_0").transform;
         GameObject water = Obj("Water");
         float turned = jewel.rotation.eulerAngles.y;
+        float start = Time.time;
         Vector3 vertex = water.GetComponent<MeshFilter>().mesh.vertices[0];
         string offsets = water.GetComponent<Renderer>().material.ToString();
         Frames(5);
-        Assert.InRange((jewel.rotation.eulerAngles.y - turned + 360) % 360, 17.9f, 18.1f);
+        float spin = 180 * (Time.time - start);
+        Assert.InRange((jewel.rotation.eulerAngles.y - turned + 360) % 360, spin - 0.1f, spin + 0.1f);
         Assert.NotEqual(vertex, water.GetComponent<MeshFilter>().mesh.vertices[0]);
         Assert.Contains("_WaveMap", offsets);
         Assert.NotEqual(offsets, water.GetComponent<Renderer>().material.ToString());

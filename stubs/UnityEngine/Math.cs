@@ -53,31 +53,6 @@ namespace UnityEngine
             return m <= maxDistanceDelta ? target : current + d * (maxDistanceDelta / m);
         }
 
-        /// <summary>
-        /// Turns current's direction toward target's by at most maxRadiansDelta, and moves its
-        /// length toward target's by at most maxMagnitudeDelta.
-        /// </summary>
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float cm = current.magnitude;
-            float tm = target.magnitude;
-            if (cm == 0 || tm == 0)
-                return MoveTowards(current, target, maxMagnitudeDelta);
-            float length = cm + Math.Max(-maxMagnitudeDelta, Math.Min(maxMagnitudeDelta, tm - cm));
-            Vector3 from = current * (1 / cm);
-            Vector3 to = target * (1 / tm);
-            double cos = Math.Max(-1, Math.Min(1, Dot(from, to)));
-            double angle = Math.Acos(cos);
-            Vector3 ortho = to - from * (float)cos;
-            if (angle <= maxRadiansDelta)
-                return to * length;
-            // Opposite directions give no single way to turn.
-            if (ortho.magnitude == 0)
-                return from * length;
-            ortho = ortho * (1 / ortho.magnitude);
-            return (from * (float)Math.Cos(maxRadiansDelta) + ortho * (float)Math.Sin(maxRadiansDelta)) * length;
-        }
-
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", x, y, z);
@@ -128,9 +103,29 @@ namespace UnityEngine
         }
 
         /// <summary>Turns z degrees about z, then x about x, then y about y.</summary>
-        internal static Quaternion Euler(Vector3 e)
+        public static Quaternion Euler(Vector3 e)
         {
             return Axis(0, 1, 0, e.y) * Axis(1, 0, 0, e.x) * Axis(0, 0, 1, e.z);
+        }
+
+        /// <summary>Turns from toward to by at most maxDegreesDelta, the short way round.</summary>
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        {
+            double dot = from.x * to.x + from.y * to.y + from.z * to.z + from.w * to.w;
+            // q and -q are the same rotation: the nearer of the two is the short way.
+            if (dot < 0)
+            {
+                to = new Quaternion(-to.x, -to.y, -to.z, -to.w);
+                dot = -dot;
+            }
+            double half = Math.Acos(Math.Min(1, dot));
+            double angle = 2 * half * 180 / Math.PI;
+            if (angle <= maxDegreesDelta)
+                return to;
+            double t = maxDegreesDelta / angle;
+            float a = (float)(Math.Sin((1 - t) * half) / Math.Sin(half));
+            float b = (float)(Math.Sin(t * half) / Math.Sin(half));
+            return new Quaternion(a * from.x + b * to.x, a * from.y + b * to.y, a * from.z + b * to.z, a * from.w + b * to.w);
         }
 
         private static Quaternion Axis(float ax, float ay, float az, float degrees)
