@@ -83,7 +83,7 @@ namespace UnityEngine
         public float z;
         public float w;
 
-        internal static readonly Quaternion identity = new Quaternion(0, 0, 0, 1);
+        public static readonly Quaternion identity = new Quaternion(0, 0, 0, 1);
 
         public Quaternion(float x, float y, float z, float w)
         {
