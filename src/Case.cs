@@ -65,8 +65,7 @@ class Case
 		for (int i = 0; i < 7; i++)
 		{
 			RessourceObject ro = _ResObj[i];
-			int isActive = (_Ressource[i] == 0) ? 0 : 1;
-			ro.ChangeStateObject((isActive == 0)? false : true, _Ressource[i]);
+			ro.ChangeStateObject(_Ressource[i] != 0, _Ressource[i]);
 		}
 	}
 

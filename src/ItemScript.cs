@@ -11,6 +11,6 @@ public class ItemScript : MonoBehaviour {
 	void Update () {
         // Resource count labels are shown only while Tab or joystick button 1 is held, and are
         // hidden again on the next frame after release.
-        GetComponent<MeshRenderer>().enabled = (Input.GetKey(KeyCode.Tab) || Input.GetKey(KeyCode.Joystick1Button1) || Input.GetKey(KeyCode.Joystick2Button1)) ? true : false;
+        GetComponent<MeshRenderer>().enabled = Input.GetKey(KeyCode.Tab) || Input.GetKey(KeyCode.Joystick1Button1) || Input.GetKey(KeyCode.Joystick2Button1);
     }
 }

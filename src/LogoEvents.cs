@@ -38,8 +38,7 @@ public class LogoEvents : MonoBehaviour
     /// </summary>
     public Terrain InstantiateTerrain(int x, int y)
     {
-        Terrain tr = (Terrain)Instantiate(GrassObject, new Vector3(x, -1, y), new Quaternion());
-        return tr;
+        return Instantiate(GrassObject, new Vector3(x, -1, y), new Quaternion());
     }
 
 	public void DestroyObjectOnGame(GameObject obj)

@@ -150,8 +150,8 @@ public class Maps
         Debug.Log(pas);
         // The offset lines the terrain up with the grid lines, which start at world 0.
         terrain.transform.position = new Vector3(-1.5f, -1f, -1.5f);
-        terrain.terrainData.size = new Vector3((float)terrain.terrainData.heightmapWidth
-            , 2, (float)terrain.terrainData.heightmapHeight);
+        terrain.terrainData.size = new Vector3(terrain.terrainData.heightmapWidth
+            , 2, terrain.terrainData.heightmapHeight);
         BoxCollider coll = terrain.GetComponent<BoxCollider>();
         // The collider spans the board plus margin. For 10x10: size 22 by 22, centre (12, 1, 12).
         coll.size = new Vector3(_Case.GetLength(0) * 2 + 2, 2, _Case.GetLength(1) * 2 + 2);

@@ -36,7 +36,7 @@ class RessourceObject : UnityEngine.Object
 			case Case.Ressource.NOURRITURE:
 				// Each resource is offset by half a unit from the tile centre at (2x+1,
 				// 2(maxy)-(2y+1)) so the seven do not overlap.
-				_Obj = (GameObject)UnityEngine.Object.Instantiate(ctx.ChickenObject, new Vector3((_x * 2) - 0.5f + 1, 1.2f, (maxy - ((_y * 2) + 1 - 0.5f))), Quaternion.identity);
+				_Obj = UnityEngine.Object.Instantiate(ctx.ChickenObject, new Vector3((_x * 2) - 0.5f + 1, 1.2f, (maxy - ((_y * 2) + 1 - 0.5f))), Quaternion.identity);
 				_Obj.name = "NOURRITURE_" + _x + "_" + _y;
 				_Obj.SetActive(false);
 				break;
