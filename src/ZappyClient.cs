@@ -210,8 +210,6 @@ public class ZappyClient
     private void     getInfo()
     {
         int     id = 0;
-        List<Bot>   PlayerSearch;
-        List<Egg>   EggSearch;
 
         try
         {
@@ -224,8 +222,6 @@ public class ZappyClient
                 AllMsg[AllMsg.Length - 1] = string.Empty;
                 foreach (string toComp in AllMsg)
                 {
-                    PlayerSearch = null;
-                    EggSearch = null;
                     // Skips an empty segment, which is what an empty read or a final newline
                     // leaves.
                     if (toComp.Length != 0)
@@ -249,8 +245,7 @@ public class ZappyClient
                                         Bot b = new Bot(toComp);
 
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        PlayerSearch = (from x in PlayerSearch where x.id == id select x).ToList();
+                                        List<Bot> PlayerSearch = (from x in PlayersList where x.id == id select x).ToList();
                                         // Adds a player only if its id is new. An id of 0 is never
                                         // added, which is also what a failed parse or an empty id
                                         // would give.
@@ -262,8 +257,7 @@ public class ZappyClient
                                 case "pin":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        foreach (Bot b in PlayersList)
                                         {
                                             if (b.id == id)
                                                 b.setRessource(toComp);
@@ -274,8 +268,7 @@ public class ZappyClient
                                 case "ppo":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        foreach (Bot b in PlayersList)
                                         {
                                             if (b.id == id)
                                                 b.setPosition(toComp);
@@ -286,8 +279,7 @@ public class ZappyClient
                                 case "plv":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        foreach (Bot b in PlayersList)
                                         {
                                             if (b.id == id)
                                                 b.setNiveau(toComp);
@@ -298,8 +290,7 @@ public class ZappyClient
                                 case "pdi":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        foreach (Bot b in PlayersList)
                                         {
                                             if (b.id == id)
                                                 b.Died();
@@ -315,8 +306,7 @@ public class ZappyClient
                                         for (int i = 4; i < list.Count(); i++)
                                         {
                                             id = Convert.ToInt32(list[i]);
-                                            PlayerSearch = PlayersList;
-                                            foreach (Bot b in PlayerSearch)
+                                            foreach (Bot b in PlayersList)
                                             {
                                                 if (b.id == id)
                                                     b.StartIncantation();
@@ -331,8 +321,7 @@ public class ZappyClient
 
                                         x = Convert.ToInt32(toComp.Split(' ')[1]);
                                         y = Convert.ToInt32(toComp.Split(' ')[2]);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        foreach (Bot b in PlayersList)
                                         {
                                             // The end of an incantation is matched by tile, not by
                                             // id, so every player on that tile leaves the
@@ -348,10 +337,8 @@ public class ZappyClient
                                         // The egg takes the team of the player whose id is in the
                                         // third token. If no such player is known, no egg is
                                         // created.
-                                        String idS = toComp.Split(' ')[2];
-                                        id = Convert.ToInt32(idS);
-                                        PlayerSearch = PlayersList;
-                                        foreach (Bot b in PlayerSearch)
+                                        id = Convert.ToInt32(toComp.Split(' ')[2]);
+                                        foreach (Bot b in PlayersList)
                                         {
                                             if (b.id == id)
                                             {
@@ -365,8 +352,7 @@ public class ZappyClient
                                 case "eht":
                                     {
                                         id = Convert.ToInt32(toComp.Split(' ')[1]);
-                                        EggSearch = EggList;
-                                        foreach (Egg e in EggSearch)
+                                        foreach (Egg e in EggList)
                                         {
                                             if (e.id == id)
                                                 e.Died();
