@@ -60,15 +60,13 @@ public class PlayersScript : MonoBehaviour
             ID_Players.text = players[0].id.ToString();
             Lvl_Players.text = players[0].Niveau.ToString();
             Name_Team.text = players[0].TeamName;
-            // Resource slots follow Case.Ressource: 0 food, 1 Linemate, 2 Deraumere, 3 Sibur, 4
-            // Mendiane, 5 Phiras, 6 Thystame.
-            Thystam_NB.text = players[0]._Ressource[6].ToString();
-            Rubis_NB.text = players[0]._Ressource[3].ToString();
-            Emeraude_NB.text = players[0]._Ressource[2].ToString();
-            Saphire_NB.text = players[0]._Ressource[5].ToString();
-            Linemate_NB.text = players[0]._Ressource[1].ToString();
-            Diamond_NB.text = players[0]._Ressource[4].ToString();
-            Nourriture_NB.text = players[0]._Ressource[0].ToString();
+            Thystam_NB.text = players[0]._Ressource[(int)Case.Ressource.THYSTAME].ToString();
+            Rubis_NB.text = players[0]._Ressource[(int)Case.Ressource.SIBUR].ToString();
+            Emeraude_NB.text = players[0]._Ressource[(int)Case.Ressource.DERAUMERE].ToString();
+            Saphire_NB.text = players[0]._Ressource[(int)Case.Ressource.PHIRAS].ToString();
+            Linemate_NB.text = players[0]._Ressource[(int)Case.Ressource.LINEMATE].ToString();
+            Diamond_NB.text = players[0]._Ressource[(int)Case.Ressource.MENDIANE].ToString();
+            Nourriture_NB.text = players[0]._Ressource[(int)Case.Ressource.NOURRITURE].ToString();
             MoveCam.id = players[0].id;
         }
     }
@@ -103,13 +101,13 @@ public class PlayersScript : MonoBehaviour
                 {
                     Lvl_Players.text = players[0].Niveau.ToString();
                     Name_Team.text = players[0].TeamName;
-                    Thystam_NB.text = players[0]._Ressource[6].ToString();
-                    Rubis_NB.text = players[0]._Ressource[3].ToString();
-                    Emeraude_NB.text = players[0]._Ressource[2].ToString();
-                    Saphire_NB.text = players[0]._Ressource[5].ToString();
-                    Linemate_NB.text = players[0]._Ressource[1].ToString();
-                    Diamond_NB.text = players[0]._Ressource[4].ToString();
-                    Nourriture_NB.text = players[0]._Ressource[0].ToString();
+                    Thystam_NB.text = players[0]._Ressource[(int)Case.Ressource.THYSTAME].ToString();
+                    Rubis_NB.text = players[0]._Ressource[(int)Case.Ressource.SIBUR].ToString();
+                    Emeraude_NB.text = players[0]._Ressource[(int)Case.Ressource.DERAUMERE].ToString();
+                    Saphire_NB.text = players[0]._Ressource[(int)Case.Ressource.PHIRAS].ToString();
+                    Linemate_NB.text = players[0]._Ressource[(int)Case.Ressource.LINEMATE].ToString();
+                    Diamond_NB.text = players[0]._Ressource[(int)Case.Ressource.MENDIANE].ToString();
+                    Nourriture_NB.text = players[0]._Ressource[(int)Case.Ressource.NOURRITURE].ToString();
                 }
 
             }
