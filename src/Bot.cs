@@ -105,11 +105,11 @@ public class Bot : UnityEngine.Object
     public void Draw(LogoEvents ctx)
     {
         int maxy = LogoEvents._ZappyClient.maps.getY() * 2;
-        Quaternion rotiq = new Quaternion();
+        Quaternion rotation = new Quaternion();
         Entity = Instantiate(ctx.UnityChan);
         Entity.transform.position = new Vector3((x * 2) + 1, 1, (maxy - ((y * 2) + 1)));
-        rotiq.eulerAngles = new Vector3(0, CurrentOrientation, 0);
-        Entity.transform.rotation = rotiq;
+        rotation.eulerAngles = new Vector3(0, CurrentOrientation, 0);
+        Entity.transform.rotation = rotation;
         Entity.name = "Players_" + id;
     }
 }

@@ -30,13 +30,13 @@ public class Egg : UnityEngine.Object
 	public void Draw(LogoEvents ctx)
 	{
         int maxy = LogoEvents._ZappyClient.maps.getY() * 2;
-        Quaternion rotiq = new Quaternion();
+        Quaternion rotation = new Quaternion();
 		Entity = Instantiate(ctx.KoKoNuts);
         Entity.transform.localScale = new Vector3(2.8f, 2.8f, 2.8f);
         // Scaled up 2.8 times and laid flat on the tile, shifted half a unit along z.
         Entity.transform.position = new Vector3((x * 2)+1, 1.4f, (maxy - ((y * 2) + 1)) + 0.5f);
-        rotiq.eulerAngles = new Vector3(90, 0, 0);
-		Entity.transform.rotation = rotiq;
+        rotation.eulerAngles = new Vector3(90, 0, 0);
+		Entity.transform.rotation = rotation;
 		Entity.name = "Egg_" + id;
     }
 }
