@@ -10,12 +10,12 @@ public class MoveCam : MonoBehaviour
     /// </summary>
     public static int id;
 
-    private Quaternion Current;
+    private Quaternion StartRotation;
 
     // Use this for initialization
     void Start ()
     {
-        Current = transform.rotation;
+        StartRotation = transform.rotation;
     }
 
     // Update is called once per frame
@@ -45,9 +45,8 @@ public class MoveCam : MonoBehaviour
 
         if (follow == false)
         {
-            // Horizontal axis moves along world x and Vertical along z; the names are swapped
-            // relative to that.
-            var moveVert = Input.GetAxis("Horizontal") * 50 * Time.deltaTime + Cam.transform.position.x;
+            // Horizontal axis moves along world x and Vertical along z.
+            var currentX = Input.GetAxis("Horizontal") * 50 * Time.deltaTime + Cam.transform.position.x;
             var zoom = -Input.GetAxis("Zoom");
             var unzoom = Input.GetAxis("UnZoom");
             var scroll = Input.GetAxis("Mouse ScrollWheel");
@@ -55,7 +54,7 @@ public class MoveCam : MonoBehaviour
             var currentY = Cam.transform.position.y;
             currentY += Time.deltaTime * 50 * (zoom + unzoom + scroll);
 
-            var moveHor = Input.GetAxis("Vertical") * 50 * Time.deltaTime + Cam.transform.position.z;
+            var currentZ = Input.GetAxis("Vertical") * 50 * Time.deltaTime + Cam.transform.position.z;
 
             // Height is clamped to 5 through 20.
             currentY = (currentY > 20) ? 20 : currentY;
@@ -66,14 +65,14 @@ public class MoveCam : MonoBehaviour
 
                 // Clamped to the map: tiles are 2 units wide, so for a 10-tile axis the range is
                 // -1 to 19.
-                moveHor = (moveHor < -1) ? -1 : moveHor;
-                moveHor = (moveHor > (((LogoEvents._ZappyClient.maps.getY() * 2) - 1)) ?(((LogoEvents._ZappyClient.maps.getY() * 2) - 1)) :moveHor);
-                moveVert = (moveVert < -1) ? -1 : moveVert;
-                moveVert = (moveVert > (((LogoEvents._ZappyClient.maps.getX() * 2) - 1))? (((LogoEvents._ZappyClient.maps.getX() * 2) - 1)) : moveVert);
+                currentZ = (currentZ < -1) ? -1 : currentZ;
+                currentZ = (currentZ > (((LogoEvents._ZappyClient.maps.getY() * 2) - 1)) ?(((LogoEvents._ZappyClient.maps.getY() * 2) - 1)) :currentZ);
+                currentX = (currentX < -1) ? -1 : currentX;
+                currentX = (currentX > (((LogoEvents._ZappyClient.maps.getX() * 2) - 1))? (((LogoEvents._ZappyClient.maps.getX() * 2) - 1)) : currentX);
             }
 
-            Cam.transform.position = new Vector3(moveVert, currentY, moveHor);
-            transform.rotation = Current;
+            Cam.transform.position = new Vector3(currentX, currentY, currentZ);
+            transform.rotation = StartRotation;
         }
 
         if (Input.GetKey("escape"))
