@@ -88,7 +88,7 @@ public class LogoEvents : MonoBehaviour
     /// Pulses the scale between 1.0 and 1.5 at one unit per second; the bound is checked before the
     /// step, so it can overshoot by one frame's delta.
     /// </summary>
-    void HearthBeat()
+    void HeartBeat()
     {
         if (_Zoom)
         {
@@ -117,7 +117,7 @@ public class LogoEvents : MonoBehaviour
         // the map is updated every frame.
         if (_ZappyClient.IsConnected() == false)
         {
-            if (_MouseIn == true) HearthBeat();
+            if (_MouseIn == true) HeartBeat();
 
             if (_ZappyClient.IsConnecting() == true)
             {

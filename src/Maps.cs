@@ -91,7 +91,7 @@ public class Maps
     /// Returns false until "msz" has arrived, so the caller can simply retry next frame. _Draw
     /// makes the terrain and grid lines get built only once.
     /// </summary>
-    public bool DrawMaps(LogoEvents log)
+    public bool DrawMaps(LogoEvents ctx)
     {
         int     width;
         int     height;
@@ -102,7 +102,7 @@ public class Maps
             return (false);
         if (_Draw)
             return (true);
-        Terrain terrain = log.InstantiateTerrain(0, 0);
+        Terrain terrain = ctx.InstantiateTerrain(0, 0);
         if (_Case == null)
         {
             LogoEvents._ZappyClient.KillGame();
