@@ -4,18 +4,18 @@ using UnityEngine;
 public class MusicScript : MonoBehaviour
 {
     public AudioSource Audio;
-    public DateTime Dt;
+    public DateTime LastToggle;
     // Use this for initialization
     void Start ()
     {
-        Dt = System.DateTime.Now;
+        LastToggle = System.DateTime.Now;
     }
 
     void ButtonDown()
     {
         // Debounce: presses within one second of the last toggle are ignored, so holding the key
         // does not flip play and pause every frame.
-        if (Dt + new TimeSpan(0, 0, 1) > System.DateTime.Now)
+        if (LastToggle + new TimeSpan(0, 0, 1) > System.DateTime.Now)
             return;
         if (Audio.isPlaying)
         {
@@ -25,7 +25,7 @@ public class MusicScript : MonoBehaviour
         {
             Audio.Play();
         }
-        Dt = System.DateTime.Now;
+        LastToggle = System.DateTime.Now;
     }
 	
 	// Update is called once per frame
