@@ -179,19 +179,19 @@ public class ZappyClient
 
     private string readCmd()
     {
-        byte[] _Received;
+        byte[] received;
         string tmp = string.Empty;
         int len;
 
         // Only the bytes of each read are decoded.
-        _Received = new byte[_TCPClient.ReceiveBufferSize];
+        received = new byte[_TCPClient.ReceiveBufferSize];
         try
         {
             // The loop stops when non-blocking Receive throws because no data is waiting. A read of
             // 0 bytes means the server closed the connection, which ends Updater.
-            while ((len = _TCPClient.Receive(_Received)) > 0)
+            while ((len = _TCPClient.Receive(received)) > 0)
             {
-                tmp += Encoding.UTF8.GetString(_Received, 0, len);
+                tmp += Encoding.UTF8.GetString(received, 0, len);
             }
             _TCPClient.Close();
         }
