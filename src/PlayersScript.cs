@@ -179,9 +179,7 @@ public class PlayersScript : MonoBehaviour
                 // Moves at 4 units per second and turns 720 degrees per second the short way toward
                 // the server orientation.
                 b.Entity.transform.position = Vector3.MoveTowards(b.Entity.transform.position, new Vector3((b.x * 2) + 1, 1, (maxy - ((b.y * 2) + 1))), Time.deltaTime * vitesse);
-                Quaternion currentRot = b.Entity.transform.rotation;
-                currentRot = Quaternion.RotateTowards(currentRot, Quaternion.Euler(new Vector3(0, b.CurrentOrientation, 0)), Time.deltaTime * vitesse * 180);
-                b.Entity.transform.rotation = currentRot;
+                b.Entity.transform.rotation = Quaternion.RotateTowards(b.Entity.transform.rotation, Quaternion.Euler(new Vector3(0, b.CurrentOrientation, 0)), Time.deltaTime * vitesse * 180);
             }
         }
     }
